@@ -5,8 +5,6 @@
  * that escapes is shown in a message box. Quad stores corner points and gives their axis-aligned
  * bounding box.
  */
-using PlateRecognition;
-using FrameProcessing;
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
@@ -16,8 +14,6 @@ using System.Linq;
 using System.Windows.Forms;
 using WelsaTro.TGMTutils;
 using SmartCounter.SQL;
-using TGMT.JSON;
-using SmartCounter.Net;
 using System.Windows.Media.Media3D;
 using WelsaTro;
 using System.Net.Http;

@@ -9,9 +9,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using TGMT.JSON;
 using WelsaTro.TGMTutils;
-using SmartCounter.Net;
 using SmartCounter.SQL;
 
 namespace SmartCounter

@@ -13,7 +13,6 @@ using WelsaTro.TGMTutils;
 using System.IO;
 using System.Windows.Media.Media3D;
 using System.Drawing;
-using SmartCounter.Net;
 using WelsaTro;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;

@@ -596,6 +596,7 @@ namespace SmartCounter.UC
                             _IDs.Add(track.id);
                             _centroids.Add(new List<Point> { trackCenter });
                             _lastSeenFrames.Add(_trackingFrameIndex);
+                            historyIndex = _IDs.Count - 1;
                         }
                         else
                         {
