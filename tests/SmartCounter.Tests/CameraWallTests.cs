@@ -31,7 +31,7 @@ namespace SmartCounter.Tests
             {
                 Assert.True(wall.Initialize(new IntPtr(1)));
                 Assert.True(wall.AddCamera(1, StillImage()));
-                Assert.True(wall.AddCamera(2, "rtsp://192.0.2.1/none"));
+                Assert.True(wall.AddCamera(2, "rtsp://localhost/none"));
                 wall.Start();
 
                 ulong id = 0;

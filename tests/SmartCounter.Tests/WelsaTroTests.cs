@@ -25,6 +25,7 @@ namespace SmartCounter.Tests
             Assert.Equal("Một triệu đồng", TGMTutil.ReadMoney(1000000));
             Assert.Equal("Một ngàn tỷ đồng", TGMTutil.ReadMoney(1000000000000));
             Assert.Equal("Âm hai mươi mốt đồng", TGMTutil.ReadMoney(-21));
+            Assert.Equal("Âm " + TGMTutil.ReadMoney(1e15).ToLower(), TGMTutil.ReadMoney(-1e15));
         }
 
         [Fact]

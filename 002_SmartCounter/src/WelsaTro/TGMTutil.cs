@@ -99,10 +99,10 @@ namespace WelsaTro
             // Kiểm tra xem có phải là số Âm không???
             if (SoDoc < 0)
             {
-                // The sign is dropped and remembered in TamAm, and the digit string is rebuilt
-                // without the minus, so every character parsed below is a digit.
+                // The sign is dropped and remembered in TamAm, and the minus is cut from the digit
+                // string, so every character parsed below is a digit.
                 SoDoc = -SoDoc;
-                DOCSO = "" + SoDoc;
+                DOCSO = DOCSO.Substring(1);
                 TamAm = true;
             }
 
