@@ -65,8 +65,11 @@ namespace WelsaTro
             }
         }
 
-        /// <returns>Số dòng bị thay đổi, -1 nếu lỗi</returns>
-        public int ExecuteNonQuery(string sql)
+        /// <summary>
+        /// Runs execute on a command holding sql, on a connection of its own; failure is given
+        /// back when anything throws.
+        /// </summary>
+        private T Run<T>(string sql, Func<SqliteCommand, T> execute, T failure)
         {
             lock (m_lock)
             {
@@ -79,50 +82,39 @@ namespace WelsaTro
                         using (SqliteCommand command = connection.CreateCommand())
                         {
                             command.CommandText = sql;
-                            return command.ExecuteNonQuery();
+                            return execute(command);
                         }
                     }
                 }
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
-                    return -1;
+                    return failure;
                 }
             }
+        }
+
+        /// <returns>Số dòng bị thay đổi, -1 nếu lỗi</returns>
+        public int ExecuteNonQuery(string sql)
+        {
+            return Run(sql, command => command.ExecuteNonQuery(), -1);
         }
 
         /// <returns>DataSet với kết quả trong Tables[0], null nếu lỗi</returns>
         public DataSet LoadData(string sql)
         {
-            lock (m_lock)
+            return Run(sql, command =>
             {
-                try
+                using (SqliteDataReader reader = command.ExecuteReader())
                 {
-                    EnsureDatabase();
-                    using (SqliteConnection connection = new SqliteConnection(CONNECTION_STRING))
-                    {
-                        connection.Open();
-                        using (SqliteCommand command = connection.CreateCommand())
-                        {
-                            command.CommandText = sql;
-                            using (SqliteDataReader reader = command.ExecuteReader())
-                            {
-                                DataTable table = new DataTable();
-                                table.Load(reader);
+                    DataTable table = new DataTable();
+                    table.Load(reader);
 
-                                DataSet dataSet = new DataSet();
-                                dataSet.Tables.Add(table);
-                                return dataSet;
-                            }
-                        }
-                    }
+                    DataSet dataSet = new DataSet();
+                    dataSet.Tables.Add(table);
+                    return dataSet;
                 }
-                catch (Exception ex)
-                {
-                    Console.WriteLine(ex.Message);
-                    return null;
-                }
-            }
+            }, null);
         }
     }
 }
