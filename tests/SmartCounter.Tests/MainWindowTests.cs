@@ -145,6 +145,7 @@ namespace SmartCounter.Tests
         [Fact]
         public void StatusMessagesShowAndClearAfterTheirTime()
         {
+            m_main.WaitForCount();
             Ui.Run(() =>
             {
                 FormMain form = m_main.Form;
