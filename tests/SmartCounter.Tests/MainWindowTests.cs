@@ -243,6 +243,7 @@ namespace SmartCounter.Tests
                     {
                         list.Items[0].Selected = true;
                         Click(popup, "btn_delete");
+                        popup.Close();
                     });
                     Assert.Equal("", popup.Choose());
                     Assert.Equal("b", registry.ReadString("streams", ""));
@@ -288,6 +289,8 @@ namespace SmartCounter.Tests
             Ui.Run(() =>
             {
                 FormROI editor = null;
+                Point[] drawn = { new Point(20, 20), new Point(100, 20), new Point(130, 90), new Point(20, 60) };
+                Point[] real = null;
                 Ui.WhenModal(() =>
                 {
                     editor = Application.OpenForms.OfType<FormROI>().Single();
@@ -303,12 +306,17 @@ namespace SmartCounter.Tests
                     Mouse(picture, "OnMouseDown", 101, 61);
                     Mouse(picture, "OnMouseMove", 130, 90);
                     Mouse(picture, "OnMouseUp", 130, 90);
+                    real = drawn.Select(editor.ConvertToRealPoint).ToArray();
+
+                    // After a resize the corners are drawn at the new scale, so the old place holds none.
+                    editor.Size = new Size(editor.Width - 300, editor.Height - 150);
+                    Mouse(picture, "OnMouseMove", 130, 90, MouseButtons.None);
+                    Mouse(picture, "OnMouseDown", 130, 90);
+                    Mouse(picture, "OnMouseUp", 130, 90);
                     Click(editor, "btn_save");
                 });
                 Click(m_main.Camera1, "btn_crop");
 
-                Point[] drawn = { new Point(20, 20), new Point(100, 20), new Point(130, 90), new Point(20, 60) };
-                Point[] real = drawn.Select(editor.ConvertToRealPoint).ToArray();
                 string line = File.ReadAllLines("ROI.txt").Single(l => l.StartsWith("0 "));
                 Assert.Equal(editor.lstPoint.Items[0].ToString(), line);
                 Assert.StartsWith("0 " + string.Join(" ", real.Select(p => p.X + " " + p.Y)), line);
@@ -332,7 +340,11 @@ namespace SmartCounter.Tests
                     Assert.Equal(others, File.ReadAllLines("ROI.txt"));
 
                     editor = new FormROI();
-                    Ui.WhenModal(() => Click(editor, "btn_save"));
+                    Ui.WhenModal(() =>
+                    {
+                        Ui.Raise(editor, "OnKeyUp", new KeyEventArgs(Keys.Tab));
+                        Click(editor, "btn_save");
+                    });
                     editor.ShowDialog(bmp, 3);
                     Assert.EndsWith("Chưa vẽ vùng ROI", ((ToolStripStatusLabel)Ui.Get(editor, "lblMessage")).Text);
                     Assert.Equal(others, File.ReadAllLines("ROI.txt"));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -65,18 +66,22 @@ namespace SmartCounter.Tests
             int total = SessionMgr.CountTotalSession();
             Session a = Make(tag + "A", time);
             a.SentToCloud = true;
+            a.ProductName = "Ngô";
             Assert.True(a.Insert());
             Session b = Make(tag + "B", time);
             b.SentToSheet = true;
+            Assert.True(b.Save());
+            b.ProductName = "Lúa";
             Assert.True(b.Save());
             Assert.Equal(total + 2, SessionMgr.CountTotalSession());
 
             Session[] rows = SessionMgr.LoadSessions(time, time, tag).ToArray();
             Assert.Equal(2, rows.Length);
             Session r = rows[0];
-            Assert.Equal(new object[] { "O'Neil " + tag + "A", tag + "A", new DateTime(2001, 2, 3, 10, 20, 30), a.ImagePlatePath, a.ImageFramePath, a.ImageTruckPath, 0.75f, "Camera 2", true, false },
-                new object[] { r.Text, r.Alphanumeric, r.CheckinTime, r.ImagePlatePath, r.ImageFramePath, r.ImageTruckPath, r.Score, r.CameraID, r.SentToCloud, r.SentToSheet });
+            Assert.Equal(new object[] { "O'Neil " + tag + "A", tag + "A", new DateTime(2001, 2, 3, 10, 20, 30), a.ImagePlatePath, a.ImageFramePath, a.ImageTruckPath, 0.75f, "Camera 2", "Ngô", true, false },
+                new object[] { r.Text, r.Alphanumeric, r.CheckinTime, r.ImagePlatePath, r.ImageFramePath, r.ImageTruckPath, r.Score, r.CameraID, r.ProductName, r.SentToCloud, r.SentToSheet });
             Assert.True(rows[1].SentToSheet && !rows[1].SentToCloud);
+            Assert.Equal(new object[] { b.id, "Lúa" }, new object[] { rows[1].id, rows[1].ProductName });
 
             r.Text = "D'Arcy";
             r.ProductName = "Gạo";
@@ -105,6 +110,19 @@ namespace SmartCounter.Tests
             Assert.Equal("A,B,C", Names(default(DateTime), default(DateTime), tag));
             Assert.Equal("A", Names(day, day, tag, 0.5f));
             Assert.Equal("B", Names(day, day, tag.ToLower() + "b"));
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("vi-VN");
+                Make(tag + "E", day, 0.9f).Insert();
+                Make(tag + "F", day, 0.3f).Insert();
+                Assert.Equal("A,E", Names(day, day, tag, 0.5f));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -154,6 +172,11 @@ namespace SmartCounter.Tests
                     new[] { first.Top.Style, first.Left.Style, last.Bottom.Style, ws.Cells[4, 1].Style.Border.Top.Style });
             }
             Assert.False(SessionMgr.ExportExcel(Files.NewDir(), day, day));
+
+            string scored = Path.Combine(Files.NewDir(), "scored.xlsx");
+            Assert.True(SessionMgr.ExportExcel(scored, day, day, tag, 0.6f));
+            using (ExcelPackage package = new ExcelPackage(new FileInfo(scored)))
+                Assert.Equal(new[] { tag + "A", "" }, new[] { package.Workbook.Worksheets[1].Cells[2, 3].Text, package.Workbook.Worksheets[1].Cells[3, 3].Text });
         }
 
         static string ReportFile { get { return @"report\danh_sach_bien_so_" + DateTime.Now.ToString("yyyy-MM-dd") + ".xlsx"; } }

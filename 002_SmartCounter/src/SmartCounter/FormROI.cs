@@ -73,7 +73,7 @@ namespace SmartCounter
         }
         private void FormDraw_KeyUp(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Tab)
+            if (e.KeyCode == Keys.Tab && lstPoint.Items.Count > 0)
             {
                 lstPoint.SelectedIndex = 0;
             }
@@ -81,6 +81,12 @@ namespace SmartCounter
         private void FormROI_SizeChanged(object sender, EventArgs e)
         {
             AdjustSize();
+            // the quad is kept in display coordinates: it follows the new scale from the real corners of its line
+            if (_quad != null && lstPoint.Items.Count > 0)
+            {
+                string[] items = lstPoint.Items[0].ToString().Split(' ');
+                _quad = ConvertToDrawQuad(new Quad(int.Parse(items[1]), int.Parse(items[2]), int.Parse(items[3]), int.Parse(items[4]), int.Parse(items[5]), int.Parse(items[6]), int.Parse(items[7]), int.Parse(items[8])));
+            }
             pictureBox1.Refresh();
         }           
         private void btn_save_Click(object sender, EventArgs e)
@@ -154,8 +160,8 @@ namespace SmartCounter
             _isMouseDown = false;
             if (_collisionState == Collision.None)
             {
-                int x = _startPoint.X;
-                int y = _startPoint.Y;
+                int x = Math.Min(_startPoint.X, _currentPoint.X);
+                int y = Math.Min(_startPoint.Y, _currentPoint.Y);
                 int wW = Math.Abs(_currentPoint.X - _startPoint.X);
                 int wH = Math.Abs(_currentPoint.Y - _startPoint.Y);
                 if (wW <= 1 || wH <= 1) return;

@@ -78,7 +78,7 @@ namespace SmartCounter
             this.btn_delete.Active1 = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(128)))), ((int)(((byte)(128)))));
             this.btn_delete.Active2 = System.Drawing.Color.FromArgb(((int)(((byte)(192)))), ((int)(((byte)(0)))), ((int)(((byte)(0)))));
             this.btn_delete.BackColor = System.Drawing.Color.Transparent;
-            this.btn_delete.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.btn_delete.DialogResult = System.Windows.Forms.DialogResult.None;
             this.btn_delete.Font = new System.Drawing.Font("Segoe UI", 12F, System.Drawing.FontStyle.Bold);
             this.btn_delete.ForeColor = System.Drawing.Color.White;
             this.btn_delete.Icon = null;

@@ -74,8 +74,7 @@ namespace SmartCounter
         }
 
         /// <summary>
-        /// The designer also gives Delete DialogResult.OK, so a click closes the dialog as OK with
-        /// selected still empty.
+        /// Delete has no DialogResult, so the dialog stays open for the next pick or delete.
         /// </summary>
         private void btn_delete_Click(object sender, EventArgs e)
         {

@@ -118,6 +118,7 @@ namespace SmartCounter
             using (var g = Graphics.FromImage(bmp))
             {
                 var pen1 = new Pen(color, thickness);
+                var brush1 = new SolidBrush(color);
 
                 //join point 
                 pen1.LineJoin = System.Drawing.Drawing2D.LineJoin.Round;
@@ -127,11 +128,12 @@ namespace SmartCounter
                 // to i+1, so the last point ends a segment but gets no dot.
                 for (int i = 0; i < points.Length - 1; i++)
                 {
-                    g.FillEllipse(new SolidBrush(color), points[i].X - thickness, points[i].Y - thickness, thickness * 2, thickness * 2);
+                    g.FillEllipse(brush1, points[i].X - thickness, points[i].Y - thickness, thickness * 2, thickness * 2);
                     g.DrawLine(pen1, points[i], points[i + 1]);
                 }
                 //dispose
                 pen1.Dispose();
+                brush1.Dispose();
             }
 
             return bmp;

@@ -175,15 +175,18 @@ namespace WelsaTro
 
         /// <summary>
         /// Get GPU (core) usage percent, used memory (MB) and total memory (MB)
-        /// of the first GPU via NVIDIA NVML.
+        /// of the first GPU via NVIDIA NVML; null before InitNvml succeeded or when a call fails.
         /// </summary>
         public Tuple<int, int, int> GetUsage()
         {
-            nvmlDeviceGetHandleByIndex_v2(0, out IntPtr dev);
+            if (!_nvmlReady || nvmlDeviceGetHandleByIndex_v2(0, out IntPtr dev) != 0)
+                return null;
             nvmlUtilization_t util;
-            nvmlDeviceGetUtilizationRates(dev, out util);
+            if (nvmlDeviceGetUtilizationRates(dev, out util) != 0)
+                return null;
             nvmlMemory_t memory;
-            nvmlDeviceGetMemoryInfo(dev, out memory);
+            if (nvmlDeviceGetMemoryInfo(dev, out memory) != 0)
+                return null;
             double memUsedMB = memory.used / (1024 * 1024);
             double memTotalMB = memory.total / (1024 * 1024);
             return Tuple.Create((int)util.gpu, (int)memUsedMB, (int)memTotalMB);
@@ -323,7 +326,7 @@ namespace WelsaTro
                         {
                             int physIndex = counterName.IndexOf("_phys_", luidIndex, StringComparison.OrdinalIgnoreCase);
                             if (physIndex < 0 || physIndex >= engTypeIndex ||
-                                !string.Equals(counterName.Substring(luidIndex, physIndex - luidIndex), adapterLuid, StringComparison.OrdinalIgnoreCase))
+                                !string.Equals(counterName.Substring(luidIndex + "_luid_".Length, physIndex - luidIndex - "_luid_".Length), adapterLuid, StringComparison.OrdinalIgnoreCase))
                             {
                                 continue;
                             }
@@ -341,7 +344,8 @@ namespace WelsaTro
                         if (double.IsNaN(value) || double.IsInfinity(value))
                             continue;
 
-                        string luid = counterName.Substring(luidIndex, engTypeIndex - luidIndex);
+                        int adapterEnd = counterName.IndexOf("_phys_", luidIndex, StringComparison.OrdinalIgnoreCase);
+                        string luid = counterName.Substring(luidIndex, (adapterEnd > luidIndex && adapterEnd < engTypeIndex ? adapterEnd : engTypeIndex) - luidIndex);
 
                         var target = isCuda ? cudaByAdapter : computeByAdapter;
                         target.TryGetValue(luid, out double currentValue);
@@ -656,11 +660,13 @@ namespace WelsaTro
         /// <summary>
         /// Puts the CUDA (v12.8) and cuDNN (v9.8) <c>bin</c> directories first in the
         /// current user's persisted Path and in this process's Path, sets CUDA_PATH for
-        /// this process and broadcasts the environment change.
+        /// this process and broadcasts the environment change. Does nothing when the CUDA runtime
+        /// files are missing.
         /// </summary>
         public static void ConfigureEnvironmentPaths()
         {
-            VerifyFiles();
+            if (!VerifyFiles())
+                return;
 
             var preferred = new[] { CudaBin, FindCuDnnBin() };
 

@@ -1,5 +1,5 @@
 /*
- * Plays an alert sound file on a background thread, one sound at a time. Two static fields hold
+ * Plays an alert sound file on a background thread, one sound at a time. Static fields hold
  * the player in use and are shared by every call. PlaySoundAsync checks them to refuse a new sound
  * while one is playing. PlaySound then uses SoundPlayer for .wav files, and NAudio's MP3 reader
  * with WaveOut for any other file.
@@ -15,6 +15,7 @@ namespace WelsaTro
     public class TGMTsound
     {
         private static WaveOut waveOut;
+        private static Mp3FileReader mp3File;
         private static SoundPlayer player;
 
         /// <summary>
@@ -48,8 +49,7 @@ namespace WelsaTro
             try
             {
                 FileInfo fileInfo = new FileInfo(filepath);
-                // The comparison is case-sensitive, so a file ending in .WAV takes the MP3 branch.
-                if (fileInfo.Extension == ".wav")
+                if (string.Equals(fileInfo.Extension, ".wav", StringComparison.OrdinalIgnoreCase))
                 {
                     player = new SoundPlayer(filepath);
                     // PlaySync blocks the worker until the sound ends, and player stays non-null
@@ -59,13 +59,15 @@ namespace WelsaTro
                 }
                 else
                 {
-                    // stop current
+                    // stop current, and release its device and file
                     if (waveOut != null)
                     {
                         waveOut.Stop();
+                        waveOut.Dispose();
                     }
+                    mp3File?.Dispose();
 
-                    Mp3FileReader mp3File = new Mp3FileReader(filepath);
+                    mp3File = new Mp3FileReader(filepath);
                     waveOut = new WaveOut();    // phải gọi lại vì Stop chỉ dừng tại vị tri nào cái
 
                     waveOut.Init(mp3File);
@@ -77,6 +79,7 @@ namespace WelsaTro
             }
             catch (Exception)
             {
+                player = null;
                 return false;
             }
         }

@@ -100,6 +100,17 @@ namespace WelsaTro
             return Run(sql, command => command.ExecuteNonQuery(), -1);
         }
 
+        /// <returns>id của dòng vừa thêm, -1 nếu lỗi</returns>
+        public long ExecuteInsert(string sql)
+        {
+            return Run(sql, command =>
+            {
+                command.ExecuteNonQuery();
+                command.CommandText = "select last_insert_rowid()";
+                return (long)command.ExecuteScalar();
+            }, -1L);
+        }
+
         /// <returns>DataSet với kết quả trong Tables[0], null nếu lỗi</returns>
         public DataSet LoadData(string sql)
         {

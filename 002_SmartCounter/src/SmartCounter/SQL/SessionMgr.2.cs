@@ -33,7 +33,7 @@ namespace SmartCounter.SQL
             }
             if (score > 0f)
             {
-                text = text + " and Score>=" + score;
+                text = text + " and Score>=" + score.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             if (plate != "")
             {
@@ -132,7 +132,7 @@ namespace SmartCounter.SQL
                 string[] array = new string[8] { "STT", "Biển số", "Alphanumeric", "Giờ vào", "Score", "CameraID", "Ảnh biển số", "Ảnh toàn cảnh" };
                 tGMTexcel.AddRow(0, 1, array);
 
-                var ss = LoadSessions(fromDate, toDate, search, 0);
+                var ss = LoadSessions(fromDate, toDate, search, minScore);
                 for (int i = 0; i < ss.Count; i++)
                 {
                     Session session = ss[i];

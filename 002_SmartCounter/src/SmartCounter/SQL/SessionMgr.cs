@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Data;
+using System.Globalization;
 using WelsaTro.TGMTutils;
 using System.IO;
 using System.Windows.Media.Media3D;
@@ -94,26 +95,28 @@ namespace SmartCounter.SQL
 
         public bool Insert()
         {
-            // ProductName is not written here and id is ignored, so every call adds a new row. The
-            // time is stored to the second, so 08:15:30.742 becomes 08:15:30.
-            string query = "INSERT INTO Session(Text, Alphanumeric, CheckinTime, ImagePlatePath, ImageFramePath, ImageTruckPath, Score, CameraID, SentToSheet, SentToCloud) VALUES('" + Escape(Text) + "','" + Escape(Alphanumeric) + "','" + CheckinTime.ToString("yyyy-MM-dd HH:mm:ss") + "'," + string.Format("'{0}','{1}','{2}','{3}','{4}','{5}',", Escape(ImagePlatePath), Escape(ImageFramePath), Escape(ImageTruckPath), Score, Escape(CameraID), SentToSheet) + string.Format("{0})", SentToCloud);
+            // id is ignored, so every call adds a new row. The time is stored to the second, so
+            // 08:15:30.742 becomes 08:15:30.
+            string query = "INSERT INTO Session(Text, Alphanumeric, CheckinTime, ImagePlatePath, ImageFramePath, ImageTruckPath, Score, CameraID, ProductName, SentToSheet, SentToCloud) VALUES('" + Escape(Text) + "','" + Escape(Alphanumeric) + "','" + CheckinTime.ToString("yyyy-MM-dd HH:mm:ss") + "'," + string.Format("'{0}','{1}','{2}','{3}','{4}','{5}','{6}',", Escape(ImagePlatePath), Escape(ImageFramePath), Escape(ImageTruckPath), Score.ToString(CultureInfo.InvariantCulture), Escape(CameraID), Escape(ProductName), SentToSheet) + string.Format("{0})", SentToCloud);
             return TGMTsqlite.GetInstance().ExecuteNonQuery(query) > 0;
         }
 
         public bool Save()
         {
             string query = "";
-            // Only id decides the branch. Nothing here sets id after an insert, so the object
-            // keeps -1 and a second Save adds another row.
+            // Only id decides the branch. An insert sets id to the new row's, so a second Save
+            // updates that row.
             if (id == -1)
             {
-                query = "INSERT INTO Session(Text, Alphanumeric, CheckinTime, ImagePlatePath, ImageFramePath, ImageTruckPath, Score, CameraID, SentToSheet, SentToCloud) VALUES('" + Escape(Text) + "','" + Escape(Alphanumeric) + "','" + CheckinTime.ToString("yyyy-MM-dd HH:mm:ss") + "'," + string.Format("'{0}','{1}','{2}','{3}','{4}','{5}',", Escape(ImagePlatePath), Escape(ImageFramePath), Escape(ImageTruckPath), Score, Escape(CameraID), SentToSheet) + string.Format("{0})", SentToCloud);
+                query = "INSERT INTO Session(Text, Alphanumeric, CheckinTime, ImagePlatePath, ImageFramePath, ImageTruckPath, Score, CameraID, ProductName, SentToSheet, SentToCloud) VALUES('" + Escape(Text) + "','" + Escape(Alphanumeric) + "','" + CheckinTime.ToString("yyyy-MM-dd HH:mm:ss") + "'," + string.Format("'{0}','{1}','{2}','{3}','{4}','{5}','{6}',", Escape(ImagePlatePath), Escape(ImageFramePath), Escape(ImageTruckPath), Score.ToString(CultureInfo.InvariantCulture), Escape(CameraID), Escape(ProductName), SentToSheet) + string.Format("{0})", SentToCloud);
+                id = (int)TGMTsqlite.GetInstance().ExecuteInsert(query);
+                return id != -1;
             }
             else//'Text' get PlateText
             {
                 // Rewrites every stored column, including ProductName, on the row whose id
                 // matches.
-                query = string.Format("UPDATE Session set Text='" + Escape(Text) + "',Alphanumeric='" + Escape(Alphanumeric) + "',CheckinTime='" + CheckinTime.ToString("yyyy-MM-dd HH:mm:ss") + "', ImagePlatePath='" + Escape(ImagePlatePath) + "', ImageFramePath='" + Escape(ImageFramePath) + "', ImageTruckPath='" + Escape(ImageTruckPath) + "', " + string.Format("Score='{0}', ", Score) + "CameraID='" + Escape(CameraID) + "', ProductName='" + Escape(ProductName) + "', " + string.Format("SentToSheet='{0}', ", SentToSheet) + string.Format("SentToCloud='{0}' ", SentToCloud) + "where" + string.Format(" id='{0}'", id));
+                query = string.Format("UPDATE Session set Text='" + Escape(Text) + "',Alphanumeric='" + Escape(Alphanumeric) + "',CheckinTime='" + CheckinTime.ToString("yyyy-MM-dd HH:mm:ss") + "', ImagePlatePath='" + Escape(ImagePlatePath) + "', ImageFramePath='" + Escape(ImageFramePath) + "', ImageTruckPath='" + Escape(ImageTruckPath) + "', " + string.Format("Score='{0}', ", Score.ToString(CultureInfo.InvariantCulture)) + "CameraID='" + Escape(CameraID) + "', ProductName='" + Escape(ProductName) + "', " + string.Format("SentToSheet='{0}', ", SentToSheet) + string.Format("SentToCloud='{0}' ", SentToCloud) + "where" + string.Format(" id='{0}'", id));
             }
             
             return TGMTsqlite.GetInstance().ExecuteNonQuery(query) > 0;

@@ -66,6 +66,7 @@ namespace SmartCounter.UC
         private YOLOBYTETracker _tracker;
         private System.Threading.CancellationTokenSource _aiLoopCts;
         private Task _detectLoopTask;
+        private Task _detectTask;
         private ulong _lastAiFrameId;
         private int _sourceWidth;
         private int _sourceHeight;
@@ -286,14 +287,15 @@ namespace SmartCounter.UC
                     _lastAiFrameId = frameId;
                     _isReading.Set(true);
                     TGMTthread.BeginInvokeSafe(this, () => circle0.Next());
-                    Task.Run(() =>
+                    _detectTask = Task.Run(() =>
                     {
                         try
                         {
                             Detect(bmp);
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            Console.WriteLine($"Camera {_camIdx}: {ex.Message}");
                             _isReading.Set(false);
                         }
                         finally
@@ -301,7 +303,7 @@ namespace SmartCounter.UC
                             bmp.Dispose();
                             _isReading.Set(false);
                         }
-                    }, token);
+                    });
                 }
                 catch
                 {
@@ -325,6 +327,8 @@ namespace SmartCounter.UC
         {
             m_formClosed = true;
             StopDetect();
+            // the frame in hand finishes before the renderer goes
+            _detectTask?.Wait();
 
             if (_displayWall != null)
             {
@@ -454,7 +458,7 @@ namespace SmartCounter.UC
         }
         private void btn_takePicture_Click(object sender, EventArgs e)
         {
-            var dtStr = DateTime.Now.ToString("yyyy-MM-dd__hh-mm-ss");
+            var dtStr = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
             var path = $@"{ Application.StartupPath }\{"input"}\{dtStr}.jpg";
 
             if (_displayWall == null)
@@ -472,6 +476,7 @@ namespace SmartCounter.UC
             }
 
             bmp.Save(path, ImageFormat.Jpeg);
+            bmp.Dispose();
 
             FormMain.GetInstance().PrintSuccess(path, 2000);
 

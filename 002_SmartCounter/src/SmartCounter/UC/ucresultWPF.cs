@@ -55,8 +55,11 @@ namespace SmartCounter.UC
             Bitmap bmpPlateToDisplay = null;
             try
             {
-                _bmpFrame = System.Drawing.Image.FromFile(Program.saveDir + _framePath) as Bitmap;
-                _bmpVehicle = System.Drawing.Image.FromFile(Program.saveDir + _platePath) as Bitmap;
+                // read from memory, so the files stay free to delete; an earlier pair is released
+                _bmpFrame?.Dispose();
+                _bmpVehicle?.Dispose();
+                _bmpFrame = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(Program.saveDir + _framePath))) as Bitmap;
+                _bmpVehicle = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(Program.saveDir + _platePath))) as Bitmap;
                 bmpFrameToDisplay = TGMTimage.FastClone(_bmpFrame);
                 bmpPlateToDisplay = TGMTimage.FastClone(_bmpVehicle);
                 Dispatcher.Invoke(() =>
@@ -333,6 +336,8 @@ namespace SmartCounter.UC
             {
                 wpfResultList.RemoveItem(this);
             }
+            _bmpFrame?.Dispose();
+            _bmpVehicle?.Dispose();
         }
         public void UpdateSessionDisplay(int plateID)
         {
