@@ -322,9 +322,9 @@ namespace WelsaTro
                         if (luidIndex < 0 || luidIndex >= engTypeIndex)
                             continue;
 
+                        int physIndex = counterName.IndexOf("_phys_", luidIndex, StringComparison.OrdinalIgnoreCase);
                         if (!string.IsNullOrEmpty(adapterLuid))
                         {
-                            int physIndex = counterName.IndexOf("_phys_", luidIndex, StringComparison.OrdinalIgnoreCase);
                             if (physIndex < 0 || physIndex >= engTypeIndex ||
                                 !string.Equals(counterName.Substring(luidIndex + "_luid_".Length, physIndex - luidIndex - "_luid_".Length), adapterLuid, StringComparison.OrdinalIgnoreCase))
                             {
@@ -344,8 +344,7 @@ namespace WelsaTro
                         if (double.IsNaN(value) || double.IsInfinity(value))
                             continue;
 
-                        int adapterEnd = counterName.IndexOf("_phys_", luidIndex, StringComparison.OrdinalIgnoreCase);
-                        string luid = counterName.Substring(luidIndex, (adapterEnd > luidIndex && adapterEnd < engTypeIndex ? adapterEnd : engTypeIndex) - luidIndex);
+                        string luid = counterName.Substring(luidIndex, (physIndex > luidIndex && physIndex < engTypeIndex ? physIndex : engTypeIndex) - luidIndex);
 
                         var target = isCuda ? cudaByAdapter : computeByAdapter;
                         target.TryGetValue(luid, out double currentValue);
