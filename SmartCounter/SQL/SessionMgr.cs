@@ -1,144 +1,158 @@
-/*
- * Maps one vehicle passage to a row of the SQLite Session table and back. A Session is either new
- * with id -1 or built from a DataRow of that table. Save inserts or updates depending on id, while
- * Insert always adds a row. Both build the SQL as text from escaped values and pass it to
- * TGMTsqlite. ToArray flattens a session into eight strings.
- */
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Linq;
 using System.Data;
-using System.Globalization;
-using WelsaTro.TGMTutils;
-using System.IO;
-using System.Windows.Media.Media3D;
-using System.Drawing;
+using System.Windows.Forms;
 using WelsaTro;
-using OfficeOpenXml;
-using OfficeOpenXml.Style;
-using Image = System.Drawing.Image;
 
 namespace SmartCounter.SQL
 {
-    public class AppearRow
+    public class SessionMgr
     {
-        public object[] Values;
-    }
-    public class Session
-    {
-        /// <summary>
-        /// DisplayName sets the column header, and Browsable(false) hides the property when a list
-        /// of sessions is bound to a grid.
-        /// </summary>
-        [DisplayName("ID")]
-        public int id { get; set; }
-        [DisplayName("Biển số")]
-        public string Text { get; set; }
-        [Browsable(false)]
-        public string Alphanumeric { get; set; }
-        [DisplayName("Giờ vào")]
-        public DateTime CheckinTime { get; set; }
-        [Browsable(false)]
-        public string ImagePlatePath { get; set; }
-        public string ImageFramePath { get; set; }
-        public string ImageTruckPath { get; set; }
-        public float Score { get; set; }
-        public string CameraID { get; set; }
-        public string ProductName { get; set; }
-        [Browsable(false)]
-        public bool SentToSheet { get; set; }
-        public bool SentToCloud { get; set; }
-        public bool IsDeleted { get; set; }
-        public Session()
+        private static string EscapeSql(string value)
         {
-            // An id of -1 marks a session not yet stored; Save uses it to choose INSERT over
-            // UPDATE.
-            id = -1;
-            CheckinTime = DateTime.Now;
-            SentToSheet = false;
-            SentToCloud = false;
-            IsDeleted = false;
-        }
-
-        public Session(DataRow row)
-        {
-            // Column text is parsed with the current culture, so a missing column or an unparsable
-            // id, date or score throws.
-            id = int.Parse(row["id"].ToString());
-            Text = row["Text"].ToString();
-            Alphanumeric = row["Alphanumeric"].ToString();
-            CheckinTime = DateTime.Parse(row["CheckinTime"].ToString());
-            ImagePlatePath = row["ImagePlatePath"].ToString();
-            ImageFramePath = row["ImageFramePath"].ToString();
-            ImageTruckPath = row["ImageTruckPath"].ToString();
-            Score = float.Parse(row["Score"].ToString());
-            CameraID = row["CameraID"].ToString();
-            ProductName = row["ProductName"].ToString();
-            // Accepts both "1" and "True" because the save queries write bools through
-            // string.Format, which renders them as True or False.
-            SentToSheet = row["SentToSheet"].ToString() == "1" || row["SentToSheet"].ToString() == "True" ? true : false;
-            SentToCloud = row["SentToCloud"].ToString() == "1" || row["SentToCloud"].ToString() == "True" ? true : false;
-            // IsDeleted is never read from or written to the table, so it is always false after
-            // loading.
-            IsDeleted = false;
-        }
-
-        /// <summary>
-        /// Doubles each single quote, so O'Neil becomes O''Neil inside the quoted literal. Null
-        /// stays null, and string concatenation then adds nothing in its place.
-        /// </summary>
-        private static string Escape(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
-        public bool Insert()
-        {
-            // id is ignored, so every call adds a new row. The time is stored to the second, so
-            // 08:15:30.742 becomes 08:15:30.
-            string query = "INSERT INTO Session(Text, Alphanumeric, CheckinTime, ImagePlatePath, ImageFramePath, ImageTruckPath, Score, CameraID, ProductName, SentToSheet, SentToCloud) VALUES('" + Escape(Text) + "','" + Escape(Alphanumeric) + "','" + CheckinTime.ToString("yyyy-MM-dd HH:mm:ss") + "'," + string.Format("'{0}','{1}','{2}','{3}','{4}','{5}','{6}',", Escape(ImagePlatePath), Escape(ImageFramePath), Escape(ImageTruckPath), Score.ToString(CultureInfo.InvariantCulture), Escape(CameraID), Escape(ProductName), SentToSheet) + string.Format("{0})", SentToCloud);
-            return TGMTsqlite.GetInstance().ExecuteNonQuery(query) > 0;
-        }
-
-        public bool Save()
-        {
-            string query = "";
-            // Only id decides the branch. An insert sets id to the new row's, so a second Save
-            // updates that row.
-            if (id == -1)
+            if (value == null)
             {
-                query = "INSERT INTO Session(Text, Alphanumeric, CheckinTime, ImagePlatePath, ImageFramePath, ImageTruckPath, Score, CameraID, ProductName, SentToSheet, SentToCloud) VALUES('" + Escape(Text) + "','" + Escape(Alphanumeric) + "','" + CheckinTime.ToString("yyyy-MM-dd HH:mm:ss") + "'," + string.Format("'{0}','{1}','{2}','{3}','{4}','{5}','{6}',", Escape(ImagePlatePath), Escape(ImageFramePath), Escape(ImageTruckPath), Score.ToString(CultureInfo.InvariantCulture), Escape(CameraID), Escape(ProductName), SentToSheet) + string.Format("{0})", SentToCloud);
-                id = (int)TGMTsqlite.GetInstance().ExecuteInsert(query);
-                return id != -1;
+                return null;
             }
-            else//'Text' get PlateText
-            {
-                // Rewrites every stored column, including ProductName, on the row whose id
-                // matches.
-                query = string.Format("UPDATE Session set Text='" + Escape(Text) + "',Alphanumeric='" + Escape(Alphanumeric) + "',CheckinTime='" + CheckinTime.ToString("yyyy-MM-dd HH:mm:ss") + "', ImagePlatePath='" + Escape(ImagePlatePath) + "', ImageFramePath='" + Escape(ImageFramePath) + "', ImageTruckPath='" + Escape(ImageTruckPath) + "', " + string.Format("Score='{0}', ", Score.ToString(CultureInfo.InvariantCulture)) + "CameraID='" + Escape(CameraID) + "', ProductName='" + Escape(ProductName) + "', " + string.Format("SentToSheet='{0}', ", SentToSheet) + string.Format("SentToCloud='{0}' ", SentToCloud) + "where" + string.Format(" id='{0}'", id));
-            }
-            
-            return TGMTsqlite.GetInstance().ExecuteNonQuery(query) > 0;
+            return value.Replace("'", "''");
         }
 
-        /// <summary>
-        /// Returns eight cells in fixed order: index, Text, Alphanumeric, time as HH:mm:ss
-        /// dd/MM/yyyy, score, camera, plate image path and frame image path. ImageTruckPath is left
-        /// out. With fullPath false each path shrinks to its file name, so a\b\c.jpg becomes c.jpg.
-        /// </summary>
-        public string[] ToArray(int index, bool fullPath = true)
+        public static List<Session> LoadSessions(DateTime fromDate, DateTime toDate, string plate = "", float score = 0f)
         {
-            return new List<string>(){
-                    index.ToString(),
-                    this.Text,
-                    this.Alphanumeric,
-                    this.CheckinTime.ToString("HH:mm:ss dd/MM/yyyy"),
-                    this.Score.ToString(),
-                    this.CameraID.ToString(),
-                    fullPath ? this.ImagePlatePath : Path.GetFileName(this.ImagePlatePath),
-                    fullPath ? this.ImageFramePath : Path.GetFileName(this.ImageFramePath)
-                }.ToArray();
+            List<Session> list = new List<Session>();
+            string text = string.Format("select * from Session where {0}", "IsDeleted='0'");
+            if (fromDate.Year > 1)
+            {
+                fromDate = new DateTime(fromDate.Year, fromDate.Month, fromDate.Day);
+                text += string.Format(" and {0}>= '{1}'", "CheckinTime", fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+            }
+            if (toDate.Year > 1)
+            {
+                toDate = new DateTime(toDate.Year, toDate.Month, toDate.Day, 23, 59, 59);
+                text += string.Format(" and {0}<= '{1}'", "CheckinTime", toDate.ToString("yyyy-MM-dd HH:mm:ss"));
+            }
+            if (score > 0f)
+            {
+                text = text + " and Score>=" + score.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            }
+            if (plate != "")
+            {
+                plate = plate.ToLower();
+                text += string.Format(" and Alphanumeric like '%{0}%'", EscapeSql(plate));
+            }
+            DataSet dataSet = TGMTsqlite.GetInstance().LoadData(text);
+            if (dataSet == null)
+            {
+                return list;
+            }
+            DataTable dataTable = dataSet.Tables[0];
+            if (dataTable.Rows.Count == 0)
+            {
+                return list;
+            }
+            foreach (DataRow row in dataTable.Rows)
+            {
+                Session item = new Session(row);
+                list.Add(item);
+            }
+            return list;
+        }
+
+        public static int CountTotalSession()
+        {
+            string sql = string.Format("select * from Session", "");
+            DataSet dataSet = TGMTsqlite.GetInstance().LoadData(sql);
+            if (dataSet == null)
+            {
+                return 0;
+            }
+            return dataSet.Tables[0].Rows.Count;
+        }
+
+        public static Session QueryByCard(string cardID)
+        {
+            string sql = string.Format("select * from Session where {0} and {1}='{2}' and {3}='{4}'", "IsDeleted='0'", "Status", "Trong bãi", "CardID", EscapeSql(cardID));
+            DataSet dataSet = TGMTsqlite.GetInstance().LoadData(sql);
+            if (dataSet == null)
+            {
+                return null;
+            }
+            DataTable dataTable = dataSet.Tables[0];
+            if (dataTable.Rows.Count == 0)
+            {
+                return null;
+            }
+            if (dataTable.Rows.Count > 1)
+            {
+                MessageBox.Show("Tìm thấy 2 lượt xe đang dùng thẻ " + cardID);
+                return null;
+            }
+            DataRow dataRow = dataTable.Rows[0];
+            Session session = new Session();
+            session.id = int.Parse(dataRow["id"].ToString());
+            session.Text = dataRow["Text"].ToString();
+            session.Alphanumeric = dataRow["Alphanumeric"].ToString();
+            session.CheckinTime = DateTime.Parse(dataRow["CheckinTime"].ToString());
+            session.ImagePlatePath = dataRow["ImagePlatePath"].ToString();
+            return new Session(dataRow);
+        }
+
+        public static Session FindByPlate(string plate)
+        {
+            if (plate == "")
+            {
+                return null;
+            }
+            string text = TGMTutil.ConvertToAlphanumeric(plate);
+            string sql = string.Format("select * from Session where {0} and {1}='{2}' and {3}='{4}'", "IsDeleted='0'", "AlphanumericIn", EscapeSql(text), "Status", "Trong bãi");
+            DataSet dataSet = TGMTsqlite.GetInstance().LoadData(sql);
+            if (dataSet == null)
+            {
+                return null;
+            }
+            DataTable dataTable = dataSet.Tables[0];
+            if (dataTable.Rows.Count == 0)
+            {
+                return null;
+            }
+            if (dataTable.Rows.Count > 1)
+            {
+                MessageBox.Show("Tìm thấy 2 lượt xe trong bãi có cùng biển số: " + plate);
+                return null;
+            }
+            return new Session(dataTable.Rows[0]);
+        }
+
+        public static bool ExportExcel(string excelPath, DateTime fromDate, DateTime toDate, string search = "", float minScore = 0f, bool exportFullPath = true)
+        {
+            try
+            {
+                TGMTexcel tGMTexcel = new TGMTexcel(excelPath);
+                tGMTexcel.AddSheet("Danh sach");
+                string[] array = new string[8] { "STT", "Biển số", "Alphanumeric", "Giờ vào", "Score", "CameraID", "Ảnh biển số", "Ảnh toàn cảnh" };
+                tGMTexcel.AddRow(0, 1, array);
+
+                var ss = LoadSessions(fromDate, toDate, search, minScore);
+                for (int i = 0; i < ss.Count; i++)
+                {
+                    Session session = ss[i];
+                    tGMTexcel.AddRow(0, i + 2, session.ToArray(i + 1, exportFullPath));
+                }
+
+                for (int j = 1; j <= array.Length; j++)
+                {
+                    tGMTexcel.SetAutoFitContent(0, j);
+                    tGMTexcel.SetStyle(0, 1, j, System.Drawing.Color.White, System.Drawing.Color.Black, bold: true);
+                }
+
+                tGMTexcel.DrawTable(0, 1, 1, ss.Count + 1, array.Length);
+                tGMTexcel.Save();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
     }
 }
