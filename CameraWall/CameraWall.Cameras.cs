@@ -23,7 +23,7 @@ namespace CameraWall
             bool result;
             fixed (char* pUrl = url)
             {
-                result = Module1.VW_AddCamera(handle, cameraId, pUrl, hardwareDecoding);
+                result = CameraWallNative.VW_AddCamera(handle, cameraId, pUrl, hardwareDecoding);
             }
             GC.KeepAlive(this);
             return result;
@@ -43,7 +43,7 @@ namespace CameraWall
             }
             int w = 0;
             int h = 0;
-            bool result = Module1.VW_GetCameraSourceResolution(handle, cameraId, &w, &h);
+            bool result = CameraWallNative.VW_GetCameraSourceResolution(handle, cameraId, &w, &h);
             GC.KeepAlive(this);
             if (result)
             {
@@ -67,14 +67,14 @@ namespace CameraWall
             ulong id = 0;
             int width = 0;
             int height = 0;
-            if (!Module1.VW_GetLatestAiFrameInfo(handle, cameraId, lastFrameId, &id, &width, &height))
+            if (!CameraWallNative.VW_GetLatestAiFrameInfo(handle, cameraId, lastFrameId, &id, &width, &height))
             {
                 GC.KeepAlive(this);
                 return false;
             }
             Bitmap frame = new Bitmap(width, height, PixelFormat.Format32bppArgb);
             BitmapData data = frame.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
-            bool copied = Module1.VW_CopyAiFrame(handle, cameraId, id, data.Scan0.ToPointer(), data.Stride);
+            bool copied = CameraWallNative.VW_CopyAiFrame(handle, cameraId, id, data.Scan0.ToPointer(), data.Stride);
             frame.UnlockBits(data);
             GC.KeepAlive(this);
             if (!copied)
@@ -97,7 +97,7 @@ namespace CameraWall
             bool result;
             fixed (Rectangle* pRects = rects)
             {
-                result = Module1.VW_SetCameraFancyBoxes(handle, cameraId, sourceWidth, sourceHeight, (int*)pRects, rects == null ? 0 : rects.Length, (uint)argb, thickness);
+                result = CameraWallNative.VW_SetCameraFancyBoxes(handle, cameraId, sourceWidth, sourceHeight, (int*)pRects, rects == null ? 0 : rects.Length, (uint)argb, thickness);
             }
             GC.KeepAlive(this);
             return result;
@@ -134,7 +134,7 @@ namespace CameraWall
             fixed (uint* pArgbs = argbs)
             fixed (float* pThicknesses = thicknesses)
             {
-                result = Module1.VW_SetCameraTrackLines(handle, cameraId, sourceWidth, sourceHeight, pTrackIds, pPointCounts, (int*)pPoints, pArgbs, pThicknesses, count);
+                result = CameraWallNative.VW_SetCameraTrackLines(handle, cameraId, sourceWidth, sourceHeight, pTrackIds, pPointCounts, (int*)pPoints, pArgbs, pThicknesses, count);
             }
             GC.KeepAlive(this);
             return result;
@@ -186,7 +186,7 @@ namespace CameraWall
             fixed (char* pClassNames = string.Join("\n", classNames))
             fixed (Point* pContours = allContours, pCorners = allCorners)
             {
-                result = Module1.VW_SetCameraSegments(handle, cameraId, sourceWidth, sourceHeight, count, pClassIds, pConfidences, (int*)pRects, pArgbs, pClassNames, pContourCounts, (int*)pContours, pCornerCounts, (int*)pCorners,
+                result = CameraWallNative.VW_SetCameraSegments(handle, cameraId, sourceWidth, sourceHeight, count, pClassIds, pConfidences, (int*)pRects, pArgbs, pClassNames, pContourCounts, (int*)pContours, pCornerCounts, (int*)pCorners,
                     options.DrawText, options.DrawSegment, options.DrawRect, options.DrawCorner, options.SelectedIndex, options.EdgePadding, options.FillAlpha);
             }
             GC.KeepAlive(this);

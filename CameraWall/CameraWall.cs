@@ -59,7 +59,7 @@ namespace CameraWall
 
         public CameraWall()
         {
-            m_handle = Module1.VW_Create();
+            m_handle = CameraWallNative.VW_Create();
             GC.KeepAlive(this);
         }
 
@@ -79,8 +79,8 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_Stop(handle);
-                Module1.VW_Destroy(m_handle);
+                CameraWallNative.VW_Stop(handle);
+                CameraWallNative.VW_Destroy(m_handle);
                 m_handle = null;
             }
         }
@@ -91,7 +91,7 @@ namespace CameraWall
             {
                 return false;
             }
-            bool result = Module1.VW_Initialize(m_handle, hwnd.ToPointer());
+            bool result = CameraWallNative.VW_Initialize(m_handle, hwnd.ToPointer());
             GC.KeepAlive(this);
             return result;
         }
@@ -101,7 +101,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_Resize(handle, width, height);
+                CameraWallNative.VW_Resize(handle, width, height);
                 GC.KeepAlive(this);
             }
         }
@@ -111,7 +111,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_Start(handle);
+                CameraWallNative.VW_Start(handle);
                 GC.KeepAlive(this);
             }
         }
@@ -121,7 +121,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_Stop(handle);
+                CameraWallNative.VW_Stop(handle);
                 GC.KeepAlive(this);
             }
         }
@@ -131,7 +131,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_RemoveCamera(handle, cameraId);
+                CameraWallNative.VW_RemoveCamera(handle, cameraId);
                 GC.KeepAlive(this);
             }
         }
@@ -141,7 +141,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_SetGridLayout(handle, rows, cols);
+                CameraWallNative.VW_SetGridLayout(handle, rows, cols);
                 GC.KeepAlive(this);
             }
         }
@@ -151,7 +151,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_SetStandardLayout(handle, count);
+                CameraWallNative.VW_SetStandardLayout(handle, count);
                 GC.KeepAlive(this);
             }
         }
@@ -161,7 +161,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_SetWideLayout(handle, count);
+                CameraWallNative.VW_SetWideLayout(handle, count);
                 GC.KeepAlive(this);
             }
         }
@@ -171,7 +171,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_AssignCameraToCell(handle, cellId, cameraId);
+                CameraWallNative.VW_AssignCameraToCell(handle, cellId, cameraId);
                 GC.KeepAlive(this);
             }
         }
@@ -181,7 +181,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_ClearCell(handle, cellId);
+                CameraWallNative.VW_ClearCell(handle, cellId);
                 GC.KeepAlive(this);
             }
         }
@@ -193,7 +193,7 @@ namespace CameraWall
             {
                 return -1;
             }
-            int cellId = Module1.VW_GetCellAt(handle, x, y);
+            int cellId = CameraWallNative.VW_GetCellAt(handle, x, y);
             GC.KeepAlive(this);
             return cellId;
         }
@@ -205,7 +205,7 @@ namespace CameraWall
             {
                 return false;
             }
-            bool result = Module1.VW_SetCameraRoiFromDisplayRect(handle, cameraId, x1, y1, x2, y2, (uint)argb, thickness);
+            bool result = CameraWallNative.VW_SetCameraRoiFromDisplayRect(handle, cameraId, x1, y1, x2, y2, (uint)argb, thickness);
             GC.KeepAlive(this);
             return result;
         }
@@ -217,7 +217,7 @@ namespace CameraWall
             {
                 return false;
             }
-            bool result = Module1.VW_SetCameraRoiFromSourceQuadEx(handle, cameraId, sourceWidth, sourceHeight, x1, y1, x2, y2, x3, y3, x4, y4, (uint)argb, thickness, (int)lineStyle, dashLength, gapLength);
+            bool result = CameraWallNative.VW_SetCameraRoiFromSourceQuadEx(handle, cameraId, sourceWidth, sourceHeight, x1, y1, x2, y2, x3, y3, x4, y4, (uint)argb, thickness, (int)lineStyle, dashLength, gapLength);
             GC.KeepAlive(this);
             return result;
         }
@@ -229,7 +229,7 @@ namespace CameraWall
             {
                 return false;
             }
-            bool result = Module1.VW_SetCameraRoiFromSourceQuad(handle, cameraId, sourceWidth, sourceHeight, x1, y1, x2, y2, x3, y3, x4, y4, (uint)argb, thickness);
+            bool result = CameraWallNative.VW_SetCameraRoiFromSourceQuad(handle, cameraId, sourceWidth, sourceHeight, x1, y1, x2, y2, x3, y3, x4, y4, (uint)argb, thickness);
             GC.KeepAlive(this);
             return result;
         }
@@ -239,7 +239,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_ClearCameraRoi(handle, cameraId);
+                CameraWallNative.VW_ClearCameraRoi(handle, cameraId);
                 GC.KeepAlive(this);
             }
         }
@@ -249,7 +249,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_ClearCameraFancyBoxes(handle, cameraId);
+                CameraWallNative.VW_ClearCameraFancyBoxes(handle, cameraId);
                 GC.KeepAlive(this);
             }
         }
@@ -259,7 +259,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_ClearCameraRectangles(handle, cameraId);
+                CameraWallNative.VW_ClearCameraRectangles(handle, cameraId);
                 GC.KeepAlive(this);
             }
         }
@@ -269,7 +269,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_ClearCameraTrackLines(handle, cameraId);
+                CameraWallNative.VW_ClearCameraTrackLines(handle, cameraId);
                 GC.KeepAlive(this);
             }
         }
@@ -284,7 +284,7 @@ namespace CameraWall
             void* handle = m_handle;
             if (handle != null)
             {
-                Module1.VW_ClearCameraSegments(handle, cameraId);
+                CameraWallNative.VW_ClearCameraSegments(handle, cameraId);
                 GC.KeepAlive(this);
             }
         }

@@ -67,7 +67,7 @@ namespace CameraWall
 
         public unsafe CameraWall()
         {
-            this.m_handle = Module1.VW_Create();
+            this.m_handle = CameraWallNative.VW_Create();
             GC.KeepAlive(this);
         }
 
@@ -81,8 +81,8 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_Stop(this.m_handle);
-                Module1.VW_Destroy(this.m_handle);
+                CameraWallNative.VW_Stop(this.m_handle);
+                CameraWallNative.VW_Destroy(this.m_handle);
                 this.m_handle = null;
             }
         }
@@ -97,7 +97,7 @@ namespace CameraWall
             }
             else
             {
-                bool flag2 = Module1.VW_Initialize(this.m_handle, hwnd.ToPointer());
+                bool flag2 = CameraWallNative.VW_Initialize(this.m_handle, hwnd.ToPointer());
                 GC.KeepAlive(this);
                 flag = flag2;
             }
@@ -108,7 +108,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_Resize(this.m_handle, width, height);
+                CameraWallNative.VW_Resize(this.m_handle, width, height);
                 GC.KeepAlive(this);
             }
         }
@@ -117,7 +117,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_Start(this.m_handle);
+                CameraWallNative.VW_Start(this.m_handle);
                 GC.KeepAlive(this);
             }
         }
@@ -126,7 +126,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_Stop(this.m_handle);
+                CameraWallNative.VW_Stop(this.m_handle);
                 GC.KeepAlive(this);
             }
         }
@@ -135,7 +135,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_RemoveCamera(this.m_handle, cameraId);
+                CameraWallNative.VW_RemoveCamera(this.m_handle, cameraId);
                 GC.KeepAlive(this);
             }
         }
@@ -144,7 +144,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_SetGridLayout(this.m_handle, rows, cols);
+                CameraWallNative.VW_SetGridLayout(this.m_handle, rows, cols);
                 GC.KeepAlive(this);
             }
         }
@@ -153,7 +153,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_SetStandardLayout(this.m_handle, count);
+                CameraWallNative.VW_SetStandardLayout(this.m_handle, count);
                 GC.KeepAlive(this);
             }
         }
@@ -162,7 +162,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_SetWideLayout(this.m_handle, count);
+                CameraWallNative.VW_SetWideLayout(this.m_handle, count);
                 GC.KeepAlive(this);
             }
         }
@@ -171,7 +171,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_AssignCameraToCell(this.m_handle, cellId, cameraId);
+                CameraWallNative.VW_AssignCameraToCell(this.m_handle, cellId, cameraId);
                 GC.KeepAlive(this);
             }
         }
@@ -180,7 +180,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_ClearCell(this.m_handle, cellId);
+                CameraWallNative.VW_ClearCell(this.m_handle, cellId);
                 GC.KeepAlive(this);
             }
         }
@@ -194,7 +194,7 @@ namespace CameraWall
             }
             else
             {
-                int num2 = Module1.VW_GetCellAt(this.m_handle, x, y);
+                int num2 = CameraWallNative.VW_GetCellAt(this.m_handle, x, y);
                 GC.KeepAlive(this);
                 num = num2;
             }
@@ -211,7 +211,7 @@ namespace CameraWall
             }
             else
             {
-                bool flag2 = Module1.VW_SetCameraRoiFromDisplayRect(this.m_handle, cameraId, x1, y1, x2, y2, (uint) argb, thickness);
+                bool flag2 = CameraWallNative.VW_SetCameraRoiFromDisplayRect(this.m_handle, cameraId, x1, y1, x2, y2, (uint) argb, thickness);
                 GC.KeepAlive(this);
                 flag = flag2;
             }
@@ -228,7 +228,7 @@ namespace CameraWall
             }
             else
             {
-                bool flag2 = Module1.VW_SetCameraRoiFromSourceQuadEx(this.m_handle, cameraId, sourceWidth, sourceHeight, x1, y1, x2, y2, x3, y3, x4, y4, (uint) argb, thickness, (int) lineStyle, dashLength, gapLength);
+                bool flag2 = CameraWallNative.VW_SetCameraRoiFromSourceQuadEx(this.m_handle, cameraId, sourceWidth, sourceHeight, x1, y1, x2, y2, x3, y3, x4, y4, (uint) argb, thickness, (int) lineStyle, dashLength, gapLength);
                 GC.KeepAlive(this);
                 flag = flag2;
             }
@@ -245,7 +245,7 @@ namespace CameraWall
             }
             else
             {
-                bool flag2 = Module1.VW_SetCameraRoiFromSourceQuad(this.m_handle, cameraId, sourceWidth, sourceHeight, x1, y1, x2, y2, x3, y3, x4, y4, (uint) argb, thickness);
+                bool flag2 = CameraWallNative.VW_SetCameraRoiFromSourceQuad(this.m_handle, cameraId, sourceWidth, sourceHeight, x1, y1, x2, y2, x3, y3, x4, y4, (uint) argb, thickness);
                 GC.KeepAlive(this);
                 flag = flag2;
             }
@@ -256,7 +256,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_ClearCameraRoi(this.m_handle, cameraId);
+                CameraWallNative.VW_ClearCameraRoi(this.m_handle, cameraId);
                 GC.KeepAlive(this);
             }
         }
@@ -265,7 +265,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_ClearCameraFancyBoxes(this.m_handle, cameraId);
+                CameraWallNative.VW_ClearCameraFancyBoxes(this.m_handle, cameraId);
                 GC.KeepAlive(this);
             }
         }
@@ -274,7 +274,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_ClearCameraRectangles(this.m_handle, cameraId);
+                CameraWallNative.VW_ClearCameraRectangles(this.m_handle, cameraId);
                 GC.KeepAlive(this);
             }
         }
@@ -283,7 +283,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_ClearCameraTrackLines(this.m_handle, cameraId);
+                CameraWallNative.VW_ClearCameraTrackLines(this.m_handle, cameraId);
                 GC.KeepAlive(this);
             }
         }
@@ -299,7 +299,7 @@ namespace CameraWall
         {
             if (this.m_handle != null)
             {
-                Module1.VW_ClearCameraSegments(this.m_handle, cameraId);
+                CameraWallNative.VW_ClearCameraSegments(this.m_handle, cameraId);
                 GC.KeepAlive(this);
             }
         }

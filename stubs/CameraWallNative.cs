@@ -1,11 +1,12 @@
 /*
- * Stand-in for Module1, the maker's native camera-wall renderer, which decodes the streams and draws
- * the wall into a window. It can't be had here, so this plain managed replacement keeps what the
- * CameraWall wrapper gives it (cameras, cells, layout, size, ROI, boxes, lines, segments) and
- * answers from that. A handle stands for one renderer state. It decodes no video and draws nothing:
- * a camera whose URL is a local image file is a still camera, a folder of images plays its files in
- * name order at 10 frames a second from Start and then holds the last one, and any other URL gives
- * no frame. Frames are handed over as 32-bit BGRA pixels.
+ * Stand-in for the maker's native camera-wall renderer, whose VW_ functions CameraWall calls through
+ * CameraWallNative; it decodes the streams and draws the wall into a window. It can't be had here,
+ * so this plain managed replacement keeps what the CameraWall wrapper gives it (cameras, cells,
+ * layout, size, ROI, boxes, lines, segments) and answers from that. A handle stands for one
+ * renderer state. It decodes no video and draws nothing: a camera whose URL is a local image file
+ * is a still camera, a folder of images plays its files in name order at 10 frames a second from
+ * Start and then holds the last one, and any other URL gives no frame. Frames are handed over as
+ * 32-bit BGRA pixels.
  */
 using System;
 using System.Collections.Generic;
@@ -15,7 +16,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 
-public static unsafe class Module1
+public static unsafe class CameraWallNative
 {
     private const int FRAMES_PER_SECOND = 10;
     private static readonly string[] IMAGE_EXTENSIONS = { ".jpg", ".jpeg", ".png", ".bmp" };
