@@ -90,18 +90,17 @@ namespace CameraWall
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Initialize(IntPtr hwnd)
         {
-            bool flag;
+            bool result;
             if (this.m_handle == null)
             {
-                flag = false;
+                result = false;
             }
             else
             {
-                bool flag2 = CameraWallNative.VW_Initialize(this.m_handle, hwnd.ToPointer());
+                result = CameraWallNative.VW_Initialize(this.m_handle, hwnd.ToPointer());
                 GC.KeepAlive(this);
-                flag = flag2;
             }
-            return flag;
+            return result;
         }
 
         public unsafe void Resize(int width, int height)
@@ -187,69 +186,65 @@ namespace CameraWall
 
         public unsafe int GetCellAt(int x, int y)
         {
-            int num;
+            int result;
             if (this.m_handle == null)
             {
-                num = -1;
+                result = -1;
             }
             else
             {
-                int num2 = CameraWallNative.VW_GetCellAt(this.m_handle, x, y);
+                result = CameraWallNative.VW_GetCellAt(this.m_handle, x, y);
                 GC.KeepAlive(this);
-                num = num2;
             }
-            return num;
+            return result;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool SetCameraRoiFromDisplayRect(int cameraId, int x1, int y1, int x2, int y2, int argb, float thickness)
         {
-            bool flag;
+            bool result;
             if (this.m_handle == null)
             {
-                flag = false;
+                result = false;
             }
             else
             {
-                bool flag2 = CameraWallNative.VW_SetCameraRoiFromDisplayRect(this.m_handle, cameraId, x1, y1, x2, y2, (uint) argb, thickness);
+                result = CameraWallNative.VW_SetCameraRoiFromDisplayRect(this.m_handle, cameraId, x1, y1, x2, y2, (uint) argb, thickness);
                 GC.KeepAlive(this);
-                flag = flag2;
             }
-            return flag;
+            return result;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool SetCameraRoiFromSourceQuad(int cameraId, int sourceWidth, int sourceHeight, int x1, int y1, int x2, int y2, int x3, int y3, int x4, int y4, int argb, float thickness, RoiLineStyle lineStyle, float dashLength, float gapLength)
         {
-            bool flag;
+            bool result;
             if (this.m_handle == null)
             {
-                flag = false;
+                result = false;
             }
             else
             {
-                bool flag2 = CameraWallNative.VW_SetCameraRoiFromSourceQuadEx(this.m_handle, cameraId, sourceWidth, sourceHeight, x1, y1, x2, y2, x3, y3, x4, y4, (uint) argb, thickness, (int) lineStyle, dashLength, gapLength);
+                result = CameraWallNative.VW_SetCameraRoiFromSourceQuadEx(this.m_handle, cameraId, sourceWidth, sourceHeight, x1, y1, x2, y2, x3, y3, x4, y4, (uint) argb, thickness, (int) lineStyle, dashLength, gapLength);
                 GC.KeepAlive(this);
-                flag = flag2;
             }
-            return flag;
+            return result;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool SetCameraRoiFromSourceQuad(int cameraId, int sourceWidth, int sourceHeight, int x1, int y1, int x2, int y2, int x3, int y3, int x4, int y4, int argb, float thickness)
         {
-            bool flag;
+            bool result;
             if (this.m_handle == null)
             {
-                flag = false;
+                result = false;
             }
             else
             {
-                bool flag2 = CameraWallNative.VW_SetCameraRoiFromSourceQuad(this.m_handle, cameraId, sourceWidth, sourceHeight, x1, y1, x2, y2, x3, y3, x4, y4, (uint) argb, thickness);
+                result = CameraWallNative.VW_SetCameraRoiFromSourceQuad(this.m_handle, cameraId, sourceWidth, sourceHeight, x1, y1, x2, y2, x3, y3, x4, y4, (uint) argb, thickness);
                 GC.KeepAlive(this);
-                flag = flag2;
             }
-            return flag;
+            return result;
         }
 
         public unsafe void ClearCameraRoi(int cameraId)
@@ -291,8 +286,7 @@ namespace CameraWall
         [return: MarshalAs(UnmanagedType.U1)]
         public bool SetCameraSegments(int cameraId, int sourceWidth, int sourceHeight, SegmentPolygonDto[] polygons)
         {
-            bool flag = this.SetCameraSegments(cameraId, sourceWidth, sourceHeight, polygons, new SegmentDrawOptions());
-            return flag;
+            return this.SetCameraSegments(cameraId, sourceWidth, sourceHeight, polygons, new SegmentDrawOptions());
         }
 
         public unsafe void ClearCameraSegments(int cameraId)
@@ -305,9 +299,9 @@ namespace CameraWall
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 this.DestroyWall();
             }
