@@ -20,27 +20,27 @@ namespace SmartCounter.SQL
         public static List<Session> LoadSessions(DateTime fromDate, DateTime toDate, string plate = "", float score = 0f)
         {
             List<Session> list = new List<Session>();
-            string text = string.Format("select * from Session where {0}", "IsDeleted='0'");
+            string sql = string.Format("select * from Session where {0}", "IsDeleted='0'");
             if (fromDate.Year > 1)
             {
                 fromDate = new DateTime(fromDate.Year, fromDate.Month, fromDate.Day);
-                text += string.Format(" and {0}>= '{1}'", "CheckinTime", fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                sql += string.Format(" and {0}>= '{1}'", "CheckinTime", fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
             }
             if (toDate.Year > 1)
             {
                 toDate = new DateTime(toDate.Year, toDate.Month, toDate.Day, 23, 59, 59);
-                text += string.Format(" and {0}<= '{1}'", "CheckinTime", toDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                sql += string.Format(" and {0}<= '{1}'", "CheckinTime", toDate.ToString("yyyy-MM-dd HH:mm:ss"));
             }
             if (score > 0f)
             {
-                text = text + " and Score>=" + score.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                sql = sql + " and Score>=" + score.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             if (plate != "")
             {
                 plate = plate.ToLower();
-                text += string.Format(" and Alphanumeric like '%{0}%'", EscapeSql(plate));
+                sql += string.Format(" and Alphanumeric like '%{0}%'", EscapeSql(plate));
             }
-            DataSet dataSet = TGMTsqlite.GetInstance().LoadData(text);
+            DataSet dataSet = TGMTsqlite.GetInstance().LoadData(sql);
             if (dataSet == null)
             {
                 return list;
@@ -52,8 +52,7 @@ namespace SmartCounter.SQL
             }
             foreach (DataRow row in dataTable.Rows)
             {
-                Session item = new Session(row);
-                list.Add(item);
+                list.Add(new Session(row));
             }
             return list;
         }
@@ -103,8 +102,8 @@ namespace SmartCounter.SQL
             {
                 return null;
             }
-            string text = TGMTutil.ConvertToAlphanumeric(plate);
-            string sql = string.Format("select * from Session where {0} and {1}='{2}' and {3}='{4}'", "IsDeleted='0'", "AlphanumericIn", EscapeSql(text), "Status", "Trong bãi");
+            string alphanumeric = TGMTutil.ConvertToAlphanumeric(plate);
+            string sql = string.Format("select * from Session where {0} and {1}='{2}' and {3}='{4}'", "IsDeleted='0'", "AlphanumericIn", EscapeSql(alphanumeric), "Status", "Trong bãi");
             DataSet dataSet = TGMTsqlite.GetInstance().LoadData(sql);
             if (dataSet == null)
             {
@@ -127,26 +126,26 @@ namespace SmartCounter.SQL
         {
             try
             {
-                TGMTexcel tGMTexcel = new TGMTexcel(excelPath);
-                tGMTexcel.AddSheet("Danh sach");
-                string[] array = new string[8] { "STT", "Biển số", "Alphanumeric", "Giờ vào", "Score", "CameraID", "Ảnh biển số", "Ảnh toàn cảnh" };
-                tGMTexcel.AddRow(0, 1, array);
+                TGMTexcel excel = new TGMTexcel(excelPath);
+                excel.AddSheet("Danh sach");
+                string[] header = new string[8] { "STT", "Biển số", "Alphanumeric", "Giờ vào", "Score", "CameraID", "Ảnh biển số", "Ảnh toàn cảnh" };
+                excel.AddRow(0, 1, header);
 
-                var ss = LoadSessions(fromDate, toDate, search, minScore);
-                for (int i = 0; i < ss.Count; i++)
+                var sessions = LoadSessions(fromDate, toDate, search, minScore);
+                for (int i = 0; i < sessions.Count; i++)
                 {
-                    Session session = ss[i];
-                    tGMTexcel.AddRow(0, i + 2, session.ToArray(i + 1, exportFullPath));
+                    Session session = sessions[i];
+                    excel.AddRow(0, i + 2, session.ToArray(i + 1, exportFullPath));
                 }
 
-                for (int j = 1; j <= array.Length; j++)
+                for (int j = 1; j <= header.Length; j++)
                 {
-                    tGMTexcel.SetAutoFitContent(0, j);
-                    tGMTexcel.SetStyle(0, 1, j, System.Drawing.Color.White, System.Drawing.Color.Black, bold: true);
+                    excel.SetAutoFitContent(0, j);
+                    excel.SetStyle(0, 1, j, System.Drawing.Color.White, System.Drawing.Color.Black, bold: true);
                 }
 
-                tGMTexcel.DrawTable(0, 1, 1, ss.Count + 1, array.Length);
-                tGMTexcel.Save();
+                excel.DrawTable(0, 1, 1, sessions.Count + 1, header.Length);
+                excel.Save();
                 return true;
             }
             catch (Exception)
