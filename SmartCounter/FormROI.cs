@@ -211,16 +211,11 @@ namespace SmartCounter
             timer1.Start();
             this._startPoint = e.Location;
             _isMouseDown = true;
-            int selectedIndex = lstPoint.SelectedIndex;
         }
         private void pictureBox1_MouseMove(object sender, MouseEventArgs e)
         {
             if (pictureBox1.Image == null) return;
             _currentPoint = Clamp(e.Location, new Point(0, 0), new Point(pictureBox1.Width, pictureBox1.Height));
-            int sX = _currentPoint.X;
-            int tX = _startPoint.X;
-            int sY = _currentPoint.Y;
-            int tY = _startPoint.Y;
 
             if (_isMouseDown)
             {
@@ -513,20 +508,20 @@ namespace SmartCounter
             if (_bmp == null) return;
             int w = panelDesktop.Width;
             int h = panelDesktop.Height;
-            _aspect = (double)_bmp.Width / (double)_bmp.Height;
-            double formAspect = (double)w / (double)h;
+            _aspect = (double)_bmp.Width / _bmp.Height;
+            double formAspect = (double)w / h;
             if (_aspect > formAspect)
             {
                 pictureBox1.Width = w;
-                pictureBox1.Height = (int)((double)pictureBox1.Width / _aspect);
+                pictureBox1.Height = (int)(pictureBox1.Width / _aspect);
             }
             else if (_aspect < formAspect)
             {
                 pictureBox1.Height = h;
-                pictureBox1.Width = (int)((double)pictureBox1.Height * _aspect);
+                pictureBox1.Width = (int)(pictureBox1.Height * _aspect);
             }
-            _scaleX = (double)_bmp.Width / (double)pictureBox1.Width;
-            _scaleY = (double)_bmp.Height / (double)pictureBox1.Height;
+            _scaleX = (double)_bmp.Width / pictureBox1.Width;
+            _scaleY = (double)_bmp.Height / pictureBox1.Height;
         }
         //Convert Real Points to Draw Points
         public List<Point> ConvertToDrawPoint(Quad quad)
@@ -550,8 +545,8 @@ namespace SmartCounter
         {
             return new Point()
             {
-                X = (int)((double)p.X / _scaleX),
-                Y = (int)((double)p.Y / _scaleY)
+                X = (int)(p.X / _scaleX),
+                Y = (int)(p.Y / _scaleY)
             };
         }
         //Convert Draw Points to Real Points
@@ -576,8 +571,8 @@ namespace SmartCounter
         {
             return new Point()
             {
-                X = (int)((double)p.X * _scaleX),
-                Y = (int)((double)p.Y * _scaleY)
+                X = (int)(p.X * _scaleX),
+                Y = (int)(p.Y * _scaleY)
             };
         }
     }
