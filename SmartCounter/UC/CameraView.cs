@@ -344,7 +344,7 @@ namespace SmartCounter.UC
         {
             _quad = null;
 
-            var filePath = $"ROI.txt";
+            var filePath = "ROI.txt";
             if (!File.Exists(filePath))
             {
                 SetQuad();
@@ -377,10 +377,8 @@ namespace SmartCounter.UC
 
                         if (tokens.Length == 11)
                         {
-                            var w = int.Parse(tokens[9]);
-                            var h = int.Parse(tokens[10]);
-                            _sourceWidth = w;
-                            _sourceHeight = h;
+                            _sourceWidth = int.Parse(tokens[9]);
+                            _sourceHeight = int.Parse(tokens[10]);
                         }
                         _quad = new Quad(x1, y1, x2, y2, x3, y3, x4, y4);
                         break;
@@ -459,7 +457,7 @@ namespace SmartCounter.UC
         private void btn_takePicture_Click(object sender, EventArgs e)
         {
             var dtStr = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
-            var path = $@"{ Application.StartupPath }\{"input"}\{dtStr}.jpg";
+            var path = $@"{Application.StartupPath}\input\{dtStr}.jpg";
 
             if (_displayWall == null)
             {
@@ -488,24 +486,23 @@ namespace SmartCounter.UC
       
         }
 
-        private void Detect(Bitmap _frame)
+        private void Detect(Bitmap frame)
         {
-            if (_frame == null || m_formClosed)
+            if (frame == null || m_formClosed)
                 return;
 
-            Size frameSize = _frame.Size;
-            Rectangle roi = new Rectangle(0, 0, _frame.Width, _frame.Height);
+            Size frameSize = frame.Size;
+            Rectangle frameRect = new Rectangle(0, 0, frame.Width, frame.Height);
 
             Bitmap frameTracking = null;
             Bitmap fullResFrame = null;
             Bitmap detectionFrame = null;
             try
             {
-                frameTracking = TGMTimage.FastClone(_frame);
-                fullResFrame = TGMTimage.FastClone(_frame);
+                frameTracking = TGMTimage.FastClone(frame);
+                fullResFrame = TGMTimage.FastClone(frame);
 
                 float positionRatio = 1;
-                float aspectRatio = (float)fullResFrame.Width / fullResFrame.Height;
 
                 detectionFrame = TGMTimage.FastClone(fullResFrame);
 
@@ -514,7 +511,7 @@ namespace SmartCounter.UC
                 int count = predicted.boxes.Count;
                 var rects = new List<Rectangle>();
                 var boxes = new List<Box>();
-                var scores = new List<RectangleF>();
+                var trackerRects = new List<RectangleF>();
                 var confidences = new List<float>();
                 var classNames = new List<string>();
                 var classIds = new List<int>();
@@ -536,13 +533,13 @@ namespace SmartCounter.UC
                     rect.Y = (int)(rect.Y * positionRatio);
                     rect.Width = (int)(rect.Width * positionRatio);
                     rect.Height = (int)(rect.Height * positionRatio);
-                    if (TGMTshape.IsOverlap(TGMTtransform.Expand(frameSize, rect, Program.EXPAND_RATIO), roi, _PADDING))
+                    if (TGMTshape.IsOverlap(TGMTtransform.Expand(frameSize, rect, Program.EXPAND_RATIO), frameRect, _PADDING))
                     {
                         FormMain.GetInstance().PrintMessage("Đối tượng vượt ra ngoài khung hình", 2000);
                         continue;
                     }
 
-                    scores.Add(new RectangleF(rect.X, rect.Y, rect.Width, rect.Height));
+                    trackerRects.Add(new RectangleF(rect.X, rect.Y, rect.Width, rect.Height));
                     rects.Add(rect);
                     confidences.Add(box.score);
                     classNames.Add(box.className);
@@ -578,7 +575,7 @@ namespace SmartCounter.UC
                 if (Program.enableTracking)
                 {
                     _trackingFrameIndex++;
-                    TrackResultManaged[] results = _tracker.Update(scores.ToArray(), confidences.ToArray(), classNames.ToArray(), classIds.ToArray());
+                    TrackResultManaged[] results = _tracker.Update(trackerRects.ToArray(), confidences.ToArray(), classNames.ToArray(), classIds.ToArray());
                     var imagePoints = _quad != null ? _quad.points : null;
                     for (int i = 0; i < results.Length; i++)
                     {
@@ -644,7 +641,7 @@ namespace SmartCounter.UC
                     _displayWall.ClearCameraTrackLines(_camIdx);
                 }
 
-                Thread.Sleep(Program.delay < MAX_MISSING_FRAMES ? MAX_MISSING_FRAMES : Program.delay);
+                Thread.Sleep(Program.delay < 10 ? 10 : Program.delay);
             }
             finally
             {
