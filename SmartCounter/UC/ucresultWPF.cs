@@ -167,9 +167,8 @@ namespace SmartCounter.UC
                 });
                 var result = await Task.Run(() =>
                 {
-                    Bitmap resizedFrame = frameSnapshot;
                     var plateBase64 = TGMTimage.ImageToBase64(plateSnapshot);
-                    var frameBase64 = TGMTimage.ImageToBase64(resizedFrame);
+                    var frameBase64 = TGMTimage.ImageToBase64(frameSnapshot);
                     return (PlateBase64: plateBase64, FrameBase64: frameBase64);
                 });
                 var req = new Dictionary<string, string>
