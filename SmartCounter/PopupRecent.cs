@@ -40,11 +40,11 @@ namespace SmartCounter
             // Empty pieces from leading, trailing or doubled semicolons are skipped, and only kept
             // rows advance the ID, so "a;;b;" gives rows 1 and 2.
             string[] titles = WelsaTro.TGMTregistry.GetInstance().ReadString("streams", "").Split(';');
-            int num = 0;
-            foreach (string i in titles)
+            int id = 0;
+            foreach (string title in titles)
             {
-                if(i != "")
-                    listView1.Items.Add(new ListViewItem((++num).ToString()) { SubItems = { i } });
+                if(title != "")
+                    listView1.Items.Add(new ListViewItem((++id).ToString()) { SubItems = { title } });
             }
             listView1.SelectedIndices.Clear();
         }
