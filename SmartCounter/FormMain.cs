@@ -164,11 +164,11 @@ namespace SmartCounter
                
                 Application.Run(FormMain.GetInstance());
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
                 // Any exception thrown by setup or out of Application.Run ends here; Main then
                 // returns and the process exits.
-                MessageBox.Show(e1.Message, string.Format("Liên hệ: 0900.000.000"));
+                MessageBox.Show(ex.Message, string.Format("Liên hệ: 0900.000.000"));
             }
         }
     }
